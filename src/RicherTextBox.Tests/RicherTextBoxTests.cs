@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace RicherTextBox.Tests
+{
+    public class RicherTextBoxTests
+    {
+        private const string Bold = @"{\rtf1\ansi {\b bold}}";
+        private readonly IRicherTextBox document = new RicherTextBox();
+
+        [Fact]
+        public void TextLinesAndSelection()
+        {
+            document.SetText("a\nbc");
+            Assert.Equal(new[] { 0, -1, 2, 2, 2 }, new[] { document.SelectText(2, 2), document.SelectText(3, 9), document.LineCount(), document.CurrentLine(), document.LineLength() });
+            Assert.Equal("bc", document.SelectedText());
+            document.SelectTextAll();
+            Assert.Equal("a\nbc", document.SelectedText());
+        }
+
+        [Fact]
+        public void ClipboardAndUndo()
+        {
+            document.SetTextRtf(Bold);
+            Clipboard.Clear();
+            Assert.Equal(new[] { -1, -1, -1, -1, -1, 0, 0, 0, 0 }, new[] { document.Undo(), document.Copy(), document.Cut(), document.Paste(), document.PasteRtf(), document.SelectText(0, 4), document.Copy(), document.Cut(), document.Undo() });
+            document.SetText("");
+            document.Paste();
+            document.PasteRtf();
+            Assert.StartsWith("boldbold", document.GetTextAll());
+            Assert.Matches(@" bold[^ ]*\\b bold", document.GetRtfAll());
+        }
+
+        [Fact]
+        public void FontSizeAndFamily()
+        {
+            document.SetTextRtf(Bold);
+            document.SelectText(0, 4);
+            document.SetFontSize(20);
+            document.SetFontFamily("DejaVu Serif");
+            Assert.Matches(@"(?s)Serif;.*\\fs40\\b bold", document.GetRtfAll());
+        }
+
+        [Fact]
+        public void RtfFiles()
+        {
+            string file = Path.GetTempFileName();
+            document.SetText("saved");
+            Assert.Equal("", document.SaveAsRtf(file) + document.ImportRtf(file, false));
+            Assert.All(new[] { document.ImportRtf("/missing", true), document.SaveAsRtf("/missing/file") }, Assert.NotEmpty);
+            Assert.StartsWith("savedsaved", document.GetTextAll());
+            document.ImportRtf(file, true);
+            Assert.Equal("saved", document.GetTextAll().TrimEnd());
+        }
+
+        [Fact]
+        public void HtmlBothWays()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "<head><title>T</title></head><h1>Title</h1><p> a&amp;b  {c}\\\n <b>bold</b>, <em>it</em>, <u>under</u> caf&eacute;</p>line<br>two");
+            Assert.Equal("", document.ImportHtml(file));
+            Assert.NotEmpty(document.ImportHtml("/missing"));
+            Assert.Equal("Title\na&b {c}\\ bold, it, under café\nline\ntwo", document.GetTextAll());
+            string folder = Directory.CreateDirectory(file + "s").FullName;
+            Assert.Contains("<strong>bold</strong>, <em>it</em>, <u>under</u>", document.ExportRtf2Html(folder));
+            Assert.Equal(document.ExportRtf2Html(), File.ReadAllText(folder + "/document.html"));
+        }
+
+        [Fact]
+        public void SpellCheckKeySelectsTheNextMisspelledWord()
+        {
+            document.SetText("Thiss text has a tesst");
+            document.SetSpellCheckKey("f8");
+            foreach (var (key, selected) in new[] { (Keys.F7, ""), (Keys.F8, "Thiss"), (Keys.F8, "tesst"), (Keys.F8, "tesst") })
+            {
+                typeof(Control).GetMethod("OnKeyUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(((Control)document).Controls[0], new object[] { new KeyEventArgs(key) });
+                Assert.Equal(selected, document.SelectedText());
+            }
+            Assert.Throws<ArgumentException>(() => document.SetSpellCheckKey("NoKey"));
+        }
+    }
+}
