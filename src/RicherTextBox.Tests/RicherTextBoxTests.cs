@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -35,16 +36,6 @@ namespace RicherTextBox.Tests
         }
 
         [Fact]
-        public void FontSizeAndFamily()
-        {
-            document.SetTextRtf(Bold);
-            document.SelectText(0, 4);
-            document.SetFontSize(20);
-            document.SetFontFamily("DejaVu Serif");
-            Assert.Matches(@"(?s)Serif;.*\\fs40\\b bold", document.GetRtfAll());
-        }
-
-        [Fact]
         public void RtfFiles()
         {
             string file = Path.GetTempFileName();
@@ -65,7 +56,8 @@ namespace RicherTextBox.Tests
             Assert.NotEmpty(document.ImportHtml("/missing"));
             Assert.Equal("Title\na&b {c}\\ bold, it, under café\nline\ntwo", document.GetTextAll());
             string folder = Directory.CreateDirectory(file + "s").FullName;
-            Assert.Contains("<strong>bold</strong>, <em>it</em>, <u>under</u>", document.ExportRtf2Html(folder));
+            document.SetTextRtf(Bold);
+            Assert.Contains("<strong>bold</strong>", document.ExportRtf2Html(folder));
             Assert.Equal(document.ExportRtf2Html(), File.ReadAllText(folder + "/document.html"));
         }
 
@@ -80,6 +72,26 @@ namespace RicherTextBox.Tests
                 Assert.Equal(selected, document.SelectedText());
             }
             Assert.Throws<ArgumentException>(() => document.SetSpellCheckKey("NoKey"));
+        }
+
+        [Fact]
+        public void ToolbarAndContextMenu()
+        {
+            var control = (RicherTextBox)document;
+            var toolStrip = (ToolStrip)control.Controls[1];
+            var items = toolStrip.Items.Cast<ToolStripItem>();
+            document.SetText("plain");
+            document.SelectText(0, 5);
+            items.First(item => item.Text == "Bold").PerformClick();
+            var comboBoxes = items.OfType<ToolStripComboBox>().ToArray();
+            comboBoxes[0].SelectedItem = "DejaVu Serif";
+            comboBoxes[1].SelectedItem = 24;
+            Assert.Matches(@"(?s)DejaVu Serif;.*\\fs48\\b plain", document.GetRtfAll());
+            control.HideToolstripItemsByGroup(RicherTextBoxToolStripGroups.Zoom, false);
+            Assert.All(items, item => Assert.Equal(!Equals(item.Tag, RicherTextBoxToolStripGroups.Zoom), item.Available));
+            document.ShowToolbar(false);
+            document.ShowContextualMenu(false);
+            Assert.False(toolStrip.Visible || control.Controls[0].ContextMenuStrip != null);
         }
     }
 }

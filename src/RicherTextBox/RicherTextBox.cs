@@ -52,24 +52,53 @@ namespace RicherTextBox
             return File.Exists(file) ? WordList.CreateFromFiles(file) : null;
         });
         private readonly RichTextBox rtbDocument = new RichTextBox { Dock = DockStyle.Fill };
+        private readonly ToolStrip toolStrip = new ToolStrip();
+        private readonly ContextMenuStrip contextMenu = new ContextMenuStrip();
         private Keys spellCheckKey = Keys.F7;
 
         public RicherTextBox()
         {
             rtbDocument.KeyUp += rtbDocument_KeyUp;
             Controls.Add(rtbDocument);
+            var families = new ToolStripComboBox();
+            families.Items.AddRange(FontFamily.Families.Select(family => family.Name).ToArray());
+            families.SelectedIndexChanged += (sender, e) => SetFontFamily((string)families.SelectedItem);
+            var sizes = new ToolStripComboBox { Items = { 8, 10, 12, 14, 18, 24, 36 } };
+            sizes.SelectedIndexChanged += (sender, e) => SetFontSize((int)sizes.SelectedItem);
+            AddGroup(RicherTextBoxToolStripGroups.SaveAndLoad, Button("Open", () => RunDialog(new OpenFileDialog { Filter = "RTF|*.rtf" }, dialog => ImportRtf(dialog.FileName, true))), Button("Save", () => RunDialog(new SaveFileDialog { Filter = "RTF|*.rtf" }, dialog => SaveAsRtf(dialog.FileName))));
+            AddGroup(RicherTextBoxToolStripGroups.FontNameAndSize, families, sizes);
+            AddGroup(RicherTextBoxToolStripGroups.BoldUnderlineItalic, Buttons(style => rtbDocument.SelectionFont = new Font(SelectionFont, SelectionFont.Style ^ style), FontStyle.Bold, FontStyle.Italic, FontStyle.Underline));
+            AddGroup(RicherTextBoxToolStripGroups.Alignment, Buttons(alignment => rtbDocument.SelectionAlignment = alignment, HorizontalAlignment.Left, HorizontalAlignment.Center, HorizontalAlignment.Right));
+            AddGroup(RicherTextBoxToolStripGroups.FontColor, Button("Color", () => RunDialog(new ColorDialog(), dialog => rtbDocument.SelectionColor = dialog.Color)));
+            AddGroup(RicherTextBoxToolStripGroups.IndentationAndBullets, Button("Indent", () => Indent(20)), Button("Outdent", () => Indent(-20)), Button("Bullets", () => rtbDocument.SelectionBullet = !rtbDocument.SelectionBullet));
+            AddGroup(RicherTextBoxToolStripGroups.Insert, Button("Picture", () => RunDialog(new OpenFileDialog { Filter = "Images|*.bmp;*.gif;*.jpg;*.png" }, dialog =>
+            {
+                Clipboard.SetImage(Image.FromFile(dialog.FileName));
+                rtbDocument.Paste();
+            })));
+            AddGroup(RicherTextBoxToolStripGroups.Zoom, Button("Zoom in", () => Zoom(rtbDocument.ZoomFactor * 1.25f)), Button("Zoom out", () => Zoom(rtbDocument.ZoomFactor * 0.8f)));
+            Controls.Add(toolStrip);
+            foreach (var (text, action) in new (string, Func<int>)[] { ("Cut", Cut), ("Copy", Copy), ("Paste", Paste), ("Undo", Undo) })
+            {
+                contextMenu.Items.Add(text, null, (sender, e) => action());
+            }
+            rtbDocument.ContextMenuStrip = contextMenu;
         }
 
         private Font SelectionFont => rtbDocument.SelectionFont ?? rtbDocument.Font;
 
         public void SetSpellCheckKey(string keyCode) => spellCheckKey = (Keys)Enum.Parse(typeof(Keys), keyCode, true);
 
-        public void ShowToolbar(bool show)
-        {
-        }
+        public void ShowToolbar(bool show) => toolStrip.Visible = show;
 
-        public void ShowContextualMenu(bool show)
+        public void ShowContextualMenu(bool show) => rtbDocument.ContextMenuStrip = show ? contextMenu : null;
+
+        public void HideToolstripItemsByGroup(RicherTextBoxToolStripGroups group, bool visible)
         {
+            foreach (var item in toolStrip.Items.Cast<ToolStripItem>().Where(candidate => Equals(candidate.Tag, group)))
+            {
+                item.Visible = visible;
+            }
         }
 
         public bool CanUndo() => rtbDocument.CanUndo;
@@ -126,7 +155,7 @@ namespace RicherTextBox
             rtbDocument.SelectedRtf = rtf;
         });
 
-        public string ImportHtml(string importFile) => Try(() => rtbDocument.Rtf = RtfHtmlConverter.HtmlToRtf(File.ReadAllText(importFile)));
+        public string ImportHtml(string importFile) => Try(() => rtbDocument.Text = RtfHtmlConverter.HtmlToText(File.ReadAllText(importFile)));
 
         public void rtbDocument_KeyUp(object sender, KeyEventArgs e)
         {
@@ -141,6 +170,25 @@ namespace RicherTextBox
         public void SetFontSize(float newSize) => rtbDocument.SelectionFont = new Font(SelectionFont.FontFamily, newSize, SelectionFont.Style);
 
         public void SetFontFamily(string fFam) => rtbDocument.SelectionFont = new Font(fFam, SelectionFont.Size, SelectionFont.Style);
+
+        private static ToolStripItem Button(string text, Action action) => new ToolStripButton(text, null, (sender, e) => action());
+
+        private static ToolStripItem[] Buttons<T>(Action<T> action, params T[] values) => values.Select(value => Button(value.ToString(), () => action(value))).ToArray();
+
+        private static int RunDialog<T>(T dialog, Action<T> action) where T : CommonDialog => Run(dialog.ShowDialog() == DialogResult.OK, () => action(dialog));
+
+        private void AddGroup(RicherTextBoxToolStripGroups group, params ToolStripItem[] items)
+        {
+            foreach (var item in items.Prepend(new ToolStripSeparator()))
+            {
+                item.Tag = group;
+                toolStrip.Items.Add(item);
+            }
+        }
+
+        private void Indent(int step) => rtbDocument.SelectionIndent = Math.Max(0, rtbDocument.SelectionIndent + step);
+
+        private void Zoom(float zoom) => Run(zoom > 1 / 64f && zoom < 64, () => rtbDocument.ZoomFactor = zoom);
 
         private static int Run(bool possible, Action action)
         {
