@@ -65,7 +65,7 @@ namespace RicherTextBox
             families.SelectedIndexChanged += (sender, e) => SetFontFamily((string)families.SelectedItem);
             var sizes = new ToolStripComboBox { Items = { 8, 10, 12, 14, 18, 24, 36 } };
             sizes.SelectedIndexChanged += (sender, e) => SetFontSize((int)sizes.SelectedItem);
-            AddGroup(RicherTextBoxToolStripGroups.SaveAndLoad, Button("Open", () => RunDialog(new OpenFileDialog { Filter = "RTF|*.rtf" }, dialog => ImportRtf(dialog.FileName, true))), Button("Save", () => RunDialog(new SaveFileDialog { Filter = "RTF|*.rtf" }, dialog => SaveAsRtf(dialog.FileName))));
+            AddGroup(RicherTextBoxToolStripGroups.SaveAndLoad, Button("Open", () => RunDialog(new OpenFileDialog { Filter = "RTF|*.rtf" }, dialog => ShowError(ImportRtf(dialog.FileName, true)))), Button("Save", () => RunDialog(new SaveFileDialog { Filter = "RTF|*.rtf" }, dialog => ShowError(SaveAsRtf(dialog.FileName)))));
             AddGroup(RicherTextBoxToolStripGroups.FontNameAndSize, families, sizes);
             AddGroup(RicherTextBoxToolStripGroups.BoldUnderlineItalic, Buttons(style => rtbDocument.SelectionFont = new Font(SelectionFont, SelectionFont.Style ^ style), FontStyle.Bold, FontStyle.Italic, FontStyle.Underline));
             AddGroup(RicherTextBoxToolStripGroups.Alignment, Buttons(alignment => rtbDocument.SelectionAlignment = alignment, HorizontalAlignment.Left, HorizontalAlignment.Center, HorizontalAlignment.Right));
@@ -123,7 +123,7 @@ namespace RicherTextBox
 
         public int LineCount() => rtbDocument.Lines.Length;
 
-        public int CurrentLine() => rtbDocument.GetLineFromCharIndex(rtbDocument.SelectionStart) + 1;
+        public int CurrentLine() => rtbDocument.Text.Remove(rtbDocument.SelectionStart).Split('\n').Length;
 
         public int LineLength() => rtbDocument.Lines.ElementAtOrDefault(CurrentLine() - 1)?.Length ?? 0;
 
@@ -176,6 +176,8 @@ namespace RicherTextBox
         private static ToolStripItem[] Buttons<T>(Action<T> action, params T[] values) => values.Select(value => Button(value.ToString(), () => action(value))).ToArray();
 
         private static int RunDialog<T>(T dialog, Action<T> action) where T : CommonDialog => Run(dialog.ShowDialog() == DialogResult.OK, () => action(dialog));
+
+        private static void ShowError(string error) => Run(error != "", () => MessageBox.Show(error));
 
         private void AddGroup(RicherTextBoxToolStripGroups group, params ToolStripItem[] items)
         {
