@@ -1,4 +1,3 @@
-using Microsoft.Win32;
 using Rtf2Html;
 using System;
 using System.Drawing;
